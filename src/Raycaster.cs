@@ -30,7 +30,7 @@ public class Raycaster : MonoBehaviour
         {
             // Rays reach only 30 units; a press that misses every movable anchor leaves the
             // current selection unchanged.
-            Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 30, (int)moveableAnchorsLayer);
+            Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 30, moveableAnchorsLayer);
             if(hit.collider != null)
             {
                 currentMoveableAnchor = hit.collider.transform;
@@ -40,7 +40,7 @@ public class Raycaster : MonoBehaviour
         {
             // While dragging, the ray hits a separate plane layer so the anchor follows the
             // pointer across open space, not just over anchors.
-            Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 30, (int)raycastPlaneLayer);
+            Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 30, raycastPlaneLayer);
             if(hit.collider != null)
             {
                 // The anchor's own depth is kept, so dragging moves it only in x and y.

@@ -102,7 +102,7 @@ public class RopeMaster : MonoBehaviour
     {
         // Only pockets within 0.5 units of the dropped anchor count; if several overlap, the first
         // one returned wins.
-        Collider[] previousCloseColliders = Physics.OverlapSphere(moveableAnchor.position, 0.5f, (int)bucklePocketsLayer);
+        Collider[] previousCloseColliders = Physics.OverlapSphere(moveableAnchor.position, 0.5f, bucklePocketsLayer);
         if(previousCloseColliders.Length != 0)
         {
             linkedPocket = previousCloseColliders[0];
