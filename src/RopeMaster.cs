@@ -102,10 +102,10 @@ public class RopeMaster : MonoBehaviour
     {
         // Only pockets within 0.5 units of the dropped anchor count; if several overlap, the first
         // one returned wins.
-        Collider[] previousCloseColliders = Physics.OverlapSphere(moveableAnchor.position, 0.5f, bucklePocketsLayer);
-        if(previousCloseColliders.Length != 0)
+        Collider[] closeColliders = Physics.OverlapSphere(moveableAnchor.position, 0.5f, bucklePocketsLayer);
+        if(closeColliders.Length != 0)
         {
-            linkedPocket = previousCloseColliders[0];
+            linkedPocket = closeColliders[0];
             moveableAnchor.position = linkedPocket.transform.position;
             UpdateRope();
 
