@@ -1,4 +1,3 @@
-using ElvoDex;
 using UnityEngine;
 
 public class Sky : MonoBehaviour
