@@ -35,10 +35,9 @@ public class LevelManager : MonoBehaviour
 
     private void SpawnLevel()
     {
-        int levelIndex;
         // The modulo wraps the saved level onto the prefab list, so with 5 prefabs level 7 loads
         // prefab 2 and play loops forever.
-        levelIndex = level % levelsPrefabs.Length;
+        int levelIndex = level % levelsPrefabs.Length;
 
         // The previous level is cleared first so that GetChild(0) in GoButtonPressed finds the new
         // level.
